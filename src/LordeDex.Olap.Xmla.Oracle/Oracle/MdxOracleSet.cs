@@ -1,0 +1,105 @@
+using System.Linq;
+using System.Text;
+
+namespace Infragistics.Olap.Xmla.Oracle
+{
+    public class MdxOracleSet : MdxSet
+    {
+        IAxisFilterElement _axisFilterElement = null;
+
+        public MdxOracleSet(IAxisFilterElement axisFilterElement)
+        {
+            this._axisFilterElement = axisFilterElement;
+        }
+
+        protected override void AddElementExpression(StringBuilder stringBuilder, IMdxElement mdxElement)
+        {
+            if (this._axisFilterElement == null || !(mdxElement is MdxChildrenCollectionElement))
+            {
+                base.AddElementExpression(stringBuilder, mdxElement);
+                return;
+            }
+
+            var mdxCollectionElement = mdxElement as MdxChildrenCollectionElement;
+            if (mdxCollectionElement == null)
+            {
+                base.AddElementExpression(stringBuilder, mdxElement);
+                return;
+            }
+
+            IMdxCollectionElement childFilter = null;
+
+            //find childFilter
+            foreach (var filter in this._axisFilterElement.FilterCollection)
+            {
+                var collectionItem = (IMdxCollectionElement)filter;
+                foreach (MdxElement collectionElement in collectionItem.CollectionElements)
+                {
+                    var collectionElementAsMdxDimension = collectionElement as MdxDimensionMember;
+                    if (collectionElementAsMdxDimension != null)
+                    {
+                        if (collectionElementAsMdxDimension.ParentHierarchyUniqueName == ((MdxDimensionMember)mdxCollectionElement).ParentHierarchyUniqueName && collectionElementAsMdxDimension.Parent.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
+                        {
+                            childFilter = collectionItem;
+                            break;
+                        }
+                    }
+                }
+                if (childFilter != null)
+                {
+                    break;
+                }
+            }
+
+            if (childFilter == null)
+            {
+                base.AddElementExpression(stringBuilder, mdxElement);
+                return;
+            }
+
+            int mdxCollectionMemberDepth = ((MdxSingleElement)mdxCollectionElement).MemberDepth;
+
+            //generate new Mdx
+            StringBuilder childFilterMdxStringBuilder = new StringBuilder();
+            var isFirst = true;
+            foreach (var filterElement in childFilter.CollectionElements)
+            {
+                var mdxCollectionElementAsMdxDimensionMember = (MdxDimensionMember)filterElement;
+                if (mdxCollectionElementAsMdxDimensionMember.MemberDepth == mdxCollectionMemberDepth + 1 && mdxCollectionElementAsMdxDimensionMember.Parent.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
+                {
+                    if (!isFirst)
+                    {
+                        childFilterMdxStringBuilder.Insert(0, "Union(");
+                        childFilterMdxStringBuilder.Append(", ");
+                    }
+                    childFilterMdxStringBuilder.Append("Ancestors(" + filterElement.MdxExpression + ", " + mdxCollectionElementAsMdxDimensionMember.MemberDepth + ")");
+                    if (!isFirst)
+                    {
+                        childFilterMdxStringBuilder.Append(")");
+                    }
+                    isFirst = false;
+                }
+
+            }
+
+            StringBuilder mdxStringBuilder = new StringBuilder();
+           
+            if (mdxCollectionMemberDepth == 0)
+            {
+                 base.AddElementExpression(mdxStringBuilder, mdxElement);
+            }
+            else
+            {
+                MdxElementCollectionElement elementCollection = new MdxElementCollectionElement();
+                MdxSingleElement singleMemberElement = new MdxSingleElement(((MdxSingleElement)mdxCollectionElement).ElementUniqueName, ((MdxSingleElement)mdxCollectionElement).ElementUniqueName, ((MdxSingleElement)mdxCollectionElement).MemberDepth);
+                elementCollection.AddElement(singleMemberElement);
+                elementCollection.AddElement(mdxElement);
+                mdxStringBuilder.Append(elementCollection.MdxExpression);
+            }
+      
+            mdxStringBuilder.Insert(0, "Intersect(");
+            mdxStringBuilder.Append(", " + childFilterMdxStringBuilder + ")");
+            stringBuilder.Append(mdxStringBuilder);
+        }
+    }
+}
