@@ -68,7 +68,7 @@ namespace Infragistics.Olap.Xmla.Oracle.Tests
         {
             var query = NewQuery();
             query.ColumnAxis = NewAxis(0, query, new MdxChildrenCollectionElement(Usa.ElementUniqueName, "[Geo]", 1, GeoAll));
-            ((MdxSlicerAxis)query.SlicerAxis).ColumnsFilter = NewFilter(Kept(Member("[Geo].[All].[USA].[CA]", Usa), Member("[Geo].[All].[USA].[NY]", Usa)));
+            ((MdxSlicerAxis)query.SlicerAxis).ColumnsFilter = NewFilter(Kept(GeoAll, Member("[Geo].[All].[USA].[CA]", Usa), Member("[Geo].[All].[USA].[NY]", Usa)));
 
             Assert.Equal(Lines("SELECT",
                 "{Intersect({[Geo].[All].[USA], [Geo].[All].[USA].Children}, "

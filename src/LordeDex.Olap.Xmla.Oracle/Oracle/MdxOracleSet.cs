@@ -38,7 +38,7 @@ namespace Infragistics.Olap.Xmla.Oracle
                     var collectionElementAsMdxDimension = collectionElement as MdxDimensionMember;
                     if (collectionElementAsMdxDimension != null)
                     {
-                        if (collectionElementAsMdxDimension.ParentHierarchyUniqueName == ((MdxDimensionMember)mdxCollectionElement).ParentHierarchyUniqueName && collectionElementAsMdxDimension.Parent.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
+                        if (collectionElementAsMdxDimension.ParentHierarchyUniqueName == ((MdxDimensionMember)mdxCollectionElement).ParentHierarchyUniqueName && collectionElementAsMdxDimension.Parent?.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
                         {
                             childFilter = collectionItem;
                             break;
