@@ -20,7 +20,7 @@ namespace Infragistics.Olap.Xmla.Oracle
             mdxRowsAxis = GetMdxOracleAxis(filterInfo.RowsFilter, mdxRowsAxis);
 
             var cmCubeMembers = GetCalculatedMembers(mdxColumnsAxis, mdxRowsAxis, filterInfo, calculatedMembersCache);
-            var cmFltMembers = GetCaclFilterMembersDefinition(filterInfo);
+            var cmFltMembers = GetCalcFilterMembersDefinition(filterInfo);
             var whereClause = GetWhereClause(filterInfo);
             var fromClause = GetFromClause(filterInfo, cubeName);
 
@@ -83,16 +83,16 @@ namespace Infragistics.Olap.Xmla.Oracle
                 int filterUniqueIndex = 0;
                 foreach (var item in filterInfo.FiltersFilter.FilterCollection)
                 {
-                    var filltersCollection = (IMdxCollectionElement)item;
+                    var filtersCollection = (IMdxCollectionElement)item;
 
-                    if (filltersCollection.CollectionElements.Count == 1)
+                    if (filtersCollection.CollectionElements.Count == 1)
                     {
-                        collectionElem.AddElement(filltersCollection.CollectionElements[0]);
+                        collectionElem.AddElement(filtersCollection.CollectionElements[0]);
                     }
 
                     else
                     {
-                        var filterMemberName = GetCalcFilterMemberName(filltersCollection, filterUniqueIndex);
+                        var filterMemberName = GetCalcFilterMemberName(filtersCollection, filterUniqueIndex);
 
                         if (!String.IsNullOrEmpty(filterMemberName))
                         {
@@ -113,7 +113,7 @@ namespace Infragistics.Olap.Xmla.Oracle
             return "WHERE " + collectionElem.MdxExpression;
         }
 
-        private string GetCaclFilterMembersDefinition(IMdxFilterInfo filterInfo)
+        private string GetCalcFilterMembersDefinition(IMdxFilterInfo filterInfo)
         {
             if (filterInfo.FiltersFilter == null || filterInfo.FiltersFilter.FilterCollection.Count == 0)
             {
@@ -125,16 +125,16 @@ namespace Infragistics.Olap.Xmla.Oracle
             StringBuilder stringBuilder = new StringBuilder();
             foreach (var item in filterInfo.FiltersFilter.FilterCollection)
             {
-                var filltersCollection = (IMdxCollectionElement)item;
+                var filtersCollection = (IMdxCollectionElement)item;
                 
-                if (filltersCollection.CollectionElements.Count > 1)
+                if (filtersCollection.CollectionElements.Count > 1)
                 {
-                    var filterMemberName = GetCalcFilterMemberName(filltersCollection, filterUniqueIndex);
+                    var filterMemberName = GetCalcFilterMemberName(filtersCollection, filterUniqueIndex);
 
                     if (!String.IsNullOrEmpty(filterMemberName))
                     {
                          stringBuilder.Append("MEMBER " + filterMemberName + " AS" + Environment.NewLine);
-                        stringBuilder.Append("'Aggregate(" + filltersCollection.MdxExpression + ")'");
+                        stringBuilder.Append("'Aggregate(" + filtersCollection.MdxExpression + ")'");
                         ++filterUniqueIndex;
                     }
                 }
@@ -143,11 +143,11 @@ namespace Infragistics.Olap.Xmla.Oracle
             return stringBuilder.ToString();
         }
 
-        private string GetCalcFilterMemberName(IMdxCollectionElement filltersCollection, int nameUniqueIndex)
+        private string GetCalcFilterMemberName(IMdxCollectionElement filtersCollection, int nameUniqueIndex)
         {
             string filterMemberName = null;
 
-            var firstElement = (MdxElement)filltersCollection.CollectionElements[0];
+            var firstElement = (MdxElement)filtersCollection.CollectionElements[0];
             var firstElementAsMember = firstElement as MdxDimensionMember;
 
             if (firstElementAsMember != null)

@@ -64,15 +64,15 @@ namespace Infragistics.Olap.Xmla.Oracle
             var isFirst = true;
             foreach (var filterElement in childFilter.CollectionElements)
             {
-                var mdxCollectionElementAsMdxDimensionMember = (MdxDimensionMember)filterElement;
-                if (mdxCollectionElementAsMdxDimensionMember.MemberDepth == mdxCollectionMemberDepth + 1 && mdxCollectionElementAsMdxDimensionMember.Parent.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
+                var filterElementAsMdxDimensionMember = (MdxDimensionMember)filterElement;
+                if (filterElementAsMdxDimensionMember.MemberDepth == mdxCollectionMemberDepth + 1 && filterElementAsMdxDimensionMember.Parent.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
                 {
                     if (!isFirst)
                     {
                         childFilterMdxStringBuilder.Insert(0, "Union(");
                         childFilterMdxStringBuilder.Append(", ");
                     }
-                    childFilterMdxStringBuilder.Append("Ancestors(" + filterElement.MdxExpression + ", " + mdxCollectionElementAsMdxDimensionMember.MemberDepth + ")");
+                    childFilterMdxStringBuilder.Append("Ancestors(" + filterElement.MdxExpression + ", " + filterElementAsMdxDimensionMember.MemberDepth + ")");
                     if (!isFirst)
                     {
                         childFilterMdxStringBuilder.Append(")");

@@ -22,15 +22,15 @@ namespace Infragistics.Olap.Xmla.Oracle
             customConnectionSettingsComposition.AddOlapPart<XmlaOracleConnectionSettings>();
             OlapContainer<IDataProvider>.Instance.Register(typeof(XmlaOracleConnectionSettings), customConnectionSettingsComposition);
             // for FilterViewModel
-            var customFilteModelSettingsForViewModelComposition = new OlapComposition();
-            customFilteModelSettingsForViewModelComposition.AddOlapPart<FilterViewModelBase>(typeof(IOlapViewModel), typeof(IDataProvider),
+            var customFilterModelSettingsForViewModelComposition = new OlapComposition();
+            customFilterModelSettingsForViewModelComposition.AddOlapPart<FilterViewModelBase>(typeof(IOlapViewModel), typeof(IDataProvider),
                                                                                              typeof(ICube), typeof(IHierarchy));
-            customFilteModelSettingsForViewModelComposition.AddOlapPart<XmlaDataProvider>(typeof(IOlapConnection));
-            customFilteModelSettingsForViewModelComposition.AddOlapPart<XmlaOracleConnection>(interfaceTypes: typeof(IConnectionSettings));
-            customFilteModelSettingsForViewModelComposition.AddOlapPart<XmlaOracleConnectionSettings>();
-            customFilteModelSettingsForViewModelComposition.AddOlapPart<Cube>();
-            customFilteModelSettingsForViewModelComposition.AddOlapPart<Hierarchy>();
-            OlapContainer<IFilterViewModel>.Instance.Register(typeof(XmlaOracleConnectionSettings), customFilteModelSettingsForViewModelComposition);
+            customFilterModelSettingsForViewModelComposition.AddOlapPart<XmlaDataProvider>(typeof(IOlapConnection));
+            customFilterModelSettingsForViewModelComposition.AddOlapPart<XmlaOracleConnection>(interfaceTypes: typeof(IConnectionSettings));
+            customFilterModelSettingsForViewModelComposition.AddOlapPart<XmlaOracleConnectionSettings>();
+            customFilterModelSettingsForViewModelComposition.AddOlapPart<Cube>();
+            customFilterModelSettingsForViewModelComposition.AddOlapPart<Hierarchy>();
+            OlapContainer<IFilterViewModel>.Instance.Register(typeof(XmlaOracleConnectionSettings), customFilterModelSettingsForViewModelComposition);
             // for MeasureViewModel
             var customMeasureViewModelSettingsForViewModelComposition = new OlapComposition();
             customMeasureViewModelSettingsForViewModelComposition.AddOlapPart<BaseMeasureViewModel>(typeof(IOlapViewModel), typeof(IDataProvider),
