@@ -38,7 +38,7 @@ namespace Infragistics.Olap.Xmla.Oracle
                     var collectionElementAsMdxDimension = collectionElement as MdxDimensionMember;
                     if (collectionElementAsMdxDimension != null)
                     {
-                        if (collectionElementAsMdxDimension.ParentHierarchyUniqueName == ((MdxDimensionMember)mdxCollectionElement).ParentHierarchyUniqueName && collectionElementAsMdxDimension.Parent?.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
+                        if (collectionElementAsMdxDimension.ParentHierarchyUniqueName == mdxCollectionElement.ParentHierarchyUniqueName && collectionElementAsMdxDimension.Parent?.ElementUniqueName == mdxCollectionElement.ElementUniqueName)
                         {
                             childFilter = collectionItem;
                             break;
@@ -57,7 +57,7 @@ namespace Infragistics.Olap.Xmla.Oracle
                 return;
             }
 
-            int mdxCollectionMemberDepth = ((MdxSingleElement)mdxCollectionElement).MemberDepth;
+            int mdxCollectionMemberDepth = mdxCollectionElement.MemberDepth;
 
             //generate new Mdx
             StringBuilder childFilterMdxStringBuilder = new StringBuilder();
@@ -65,7 +65,7 @@ namespace Infragistics.Olap.Xmla.Oracle
             foreach (var filterElement in childFilter.CollectionElements)
             {
                 var filterElementAsMdxDimensionMember = (MdxDimensionMember)filterElement;
-                if (filterElementAsMdxDimensionMember.MemberDepth == mdxCollectionMemberDepth + 1 && filterElementAsMdxDimensionMember.Parent.ElementUniqueName == ((MdxSingleElement)mdxCollectionElement).ElementUniqueName)
+                if (filterElementAsMdxDimensionMember.MemberDepth == mdxCollectionMemberDepth + 1 && filterElementAsMdxDimensionMember.Parent.ElementUniqueName == mdxCollectionElement.ElementUniqueName)
                 {
                     if (!isFirst)
                     {
@@ -91,7 +91,7 @@ namespace Infragistics.Olap.Xmla.Oracle
             else
             {
                 MdxElementCollectionElement elementCollection = new MdxElementCollectionElement();
-                MdxSingleElement singleMemberElement = new MdxSingleElement(((MdxSingleElement)mdxCollectionElement).ElementUniqueName, ((MdxSingleElement)mdxCollectionElement).ElementUniqueName, ((MdxSingleElement)mdxCollectionElement).MemberDepth);
+                MdxSingleElement singleMemberElement = new MdxSingleElement(mdxCollectionElement.ElementUniqueName, mdxCollectionElement.ElementUniqueName, mdxCollectionElement.MemberDepth);
                 elementCollection.AddElement(singleMemberElement);
                 elementCollection.AddElement(mdxElement);
                 mdxStringBuilder.Append(elementCollection.MdxExpression);
